@@ -1,0 +1,8 @@
+using UnityEngine;
+namespace Martian{
+	public class FinishBox : MonoBehaviour {
+		public void activate(){
+			gameObject.SetActive(true);
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+namespace Martian{
+	public class GameChoices {
+		public MapEntry chosenMap = new MapEntry();
+	}
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+namespace Martian{
+	public enum GameState { Countdown, Battle, Racing, FlagCaptured, Results, FinishRace, GoalWon }
+}

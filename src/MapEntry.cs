@@ -1,0 +1,6 @@
+using UnityEngine;
+namespace Martian{
+	public class MapEntry {
+		public string name = "";
+	}
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+namespace Martian{
+	public enum PlayMode { Arena, Race, Defend }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+namespace Martian{
+	public class mgPlanet : MonoBehaviour {
+		public float waterRadius;
+	}
+}
