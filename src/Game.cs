@@ -931,6 +931,10 @@ namespace Martian{
 		}
 		
 		public void startFirstRound(){
+			if(gameState == GameState.Battle){
+				print ("WARNING: startBattle() called while battle is current mode!  ABORTing");
+				return;
+			}
 			startTime = Time.time;
 			beganTimeLeft = Application.isEditor ? GameData.s.settings.editorTimePerRound : GameData.s.settings.totalTimePerRound;
 			
@@ -941,10 +945,6 @@ namespace Martian{
 						carCam.arrowPointer.SetActive(true);
 					}
 				}
-			}
-			if(gameState == GameState.Battle){
-				print ("WARNING: startBattle() called while battle is current mode!  ABORTing");
-				return;
 			}
 			if(GameData.s.settings.isSoccarGame){
 				SoccarBall.s.resetGoalRound();

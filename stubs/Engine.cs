@@ -369,8 +369,8 @@ namespace UnityEngine{
 				}
 				copy.components.Add(cc);
 			}
-			copy.transform.parent = parent ?? original.transform.parent;
-			copy.transform.localPosition = original.transform.localPosition;
+			copy.transform.parent = parent;
+			copy.transform.position = original.transform.position;
 			foreach(Transform child in original.transform.children){
 				clone(child.gameObject, copy.transform);
 			}
