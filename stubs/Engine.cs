@@ -65,7 +65,6 @@ namespace UnityEngine{
 			transform = attach(new Transform());
 			Host.objects.Add(this);
 		}
-		public GameObject() : this("New Game Object"){}
 
 		public bool activeSelf{ get{return active;} }
 		public bool activeInHierarchy{ get{return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);} }

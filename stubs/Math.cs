@@ -13,7 +13,6 @@ namespace UnityEngine{
 		public static Vector3 operator +(Vector3 a, Vector3 b){ return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b){ return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator *(Vector3 a, float d){ return new Vector3(a.x*d, a.y*d, a.z*d); }
-		public static Vector3 operator *(float d, Vector3 a){ return a*d; }
 		public static bool operator ==(Vector3 a, Vector3 b){ return (a - b).magnitude < 1e-5f; }
 		public static bool operator !=(Vector3 a, Vector3 b){ return !(a == b); }
 		public override bool Equals(object o){ return o is Vector3 v && this == v; }
@@ -44,8 +43,6 @@ namespace UnityEngine{
 		public static float Abs(float f){ return Math.Abs(f); }
 		public static int Abs(int i){ return Math.Abs(i); }
 		public static float Max(float a, float b){ return Math.Max(a, b); }
-		public static int Max(int a, int b){ return Math.Max(a, b); }
-		public static float Min(float a, float b){ return Math.Min(a, b); }
 		public static float Sqrt(float f){ return (float)Math.Sqrt(f); }
 		public static float Pow(float f, float p){ return (float)Math.Pow(f, p); }
 		public static int FloorToInt(float f){ return (int)Math.Floor(f); }
