@@ -13,7 +13,7 @@ namespace UnityEngine{
 		public static float deltaTime{ get; internal set; }
 	}
 
-	public enum KeyCode { None, Return, Escape, M }
+	public enum KeyCode { Return, Escape, M }
 
 	public static class Input {
 		internal static HashSet<KeyCode> down = new HashSet<KeyCode>();

@@ -17,7 +17,6 @@ namespace Martian{
 			GameData.s = new GameData();
 			phpLogin.curXP = phpLogin.initXP = 0;
 			phpLogin.chatBanned = false;
-			Game.playMode = PlayMode.Arena;
 			ExampleScene.build();
 			lock(server.received){
 				server.received.Clear();
