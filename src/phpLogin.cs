@@ -11,10 +11,13 @@ namespace Martian{
 		public static string formNickname = "";
 		public static string loggedWithIP = "";
 
-		public static string URL_playerUpdate{get{return GameData.s.settings.host + "/games/" + GameData.s.settings.title + "/" + GameData.s.settings.phpFolder + "/playerUpdate.php";}}
-		public static string URL_reportPlayer{get{return GameData.s.settings.host + "/games/" + GameData.s.settings.title + "/" + GameData.s.settings.phpFolder + "/reportPlayer.php";}}
-		public static string URL_analyzePlayer{get{return GameData.s.settings.host + "/games/" + GameData.s.settings.title + "/" + GameData.s.settings.phpFolder + "/analyzePlayer.php";}}
+		public static string URL_playerUpdate{get{return url("playerUpdate");}}
+		public static string URL_reportPlayer{get{return url("reportPlayer");}}
+		public static string URL_analyzePlayer{get{return url("analyzePlayer");}}
 
+		static string url(string page){
+			return GameData.s.settings.host + "/games/" + GameData.s.settings.title + "/" + GameData.s.settings.phpFolder + "/" + page + ".php";
+		}
 		public static void updateXPstats(){
 			xp = curXP;
 			curLevel = Game.calcLevel(curXP);

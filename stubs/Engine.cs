@@ -110,13 +110,17 @@ namespace UnityEngine{
 			return default(T);
 		}
 		public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver){
-			bool received = false;
-			foreach(MonoBehaviour b in components.OfType<MonoBehaviour>().ToList()){
-				received |= Host.send(b, methodName);
-			}
-			if(!received && options == SendMessageOptions.RequireReceiver){
+			if(!call(methodName, new object[0], null) && options == SendMessageOptions.RequireReceiver){
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
+		}
+		/// <summary>Calls the method on each of its MonoBehaviours that has it; true when one did.</summary>
+		internal bool call(string methodName, object[] args, Type attribute){
+			bool received = false;
+			foreach(MonoBehaviour b in components.OfType<MonoBehaviour>().ToList()){
+				received |= Host.call(b, methodName, args, attribute);
+			}
+			return received;
 		}
 		public static GameObject Find(string name){
 			return Host.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);

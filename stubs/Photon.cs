@@ -56,15 +56,10 @@ public class PhotonView : UnityEngine.MonoBehaviour {
 	public PhotonPlayer owner = PhotonNetwork.player;
 
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters){
-		deliver(methodName, parameters);
+		gameObject.call(methodName, parameters, typeof(PunRPC));
 	}
 	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters){
-		deliver(methodName, parameters);
-	}
-	void deliver(string methodName, object[] parameters){
-		foreach(UnityEngine.MonoBehaviour b in gameObject.components.OfType<UnityEngine.MonoBehaviour>().ToList()){
-			Host.call(b, methodName, parameters, typeof(PunRPC));
-		}
+		gameObject.call(methodName, parameters, typeof(PunRPC));
 	}
 }
 
