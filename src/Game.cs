@@ -350,7 +350,7 @@ namespace Martian{
 			screenResolutions = list.ToArray();
 
 			int preferredScreenResolutionIndexPlusOne = PlayerPrefs.GetInt("ScreenResIndexPlusOne" + GameData.s.settings.title);
-			if (preferredScreenResolutionIndexPlusOne == 0){
+			if (preferredScreenResolutionIndexPlusOne == 0 || preferredScreenResolutionIndexPlusOne > screenResolutions.Length){
 				setPlayerPreferredScreenResolutionIndex(screenResolutions.Length);
 			}
 			else{
@@ -364,6 +364,10 @@ namespace Martian{
 		}
         public void applyPlayerPreferredScreenResolutionToFullScreen()
         {
+			if (playerPreferredScreenResolutionIndexPlusOne == 0){
+				Screen.fullScreen = true; //no 16:9 mode to apply, so go to fullscreen at the current resolution
+				return;
+			}
             Screen.SetResolution(s.screenResolutions[playerPreferredScreenResolutionIndexPlusOne-1].width,
 				s.screenResolutions[playerPreferredScreenResolutionIndexPlusOne - 1].height,
 				true); //go to fullscreen mode after applying resolution

@@ -43,6 +43,23 @@ namespace Martian{
 			g.applyPlayerPreferredScreenResolutionToFullScreen();
 			Assert.Equal(1, PlayerPrefs.GetInt("ScreenResIndexPlusOne" + GameData.s.settings.title));
 			Assert.Equal((1280, 720, true), (Screen.width, Screen.height, Screen.fullScreen));
+
+			// a saved mode the display no longer has gives the largest; a display with no 16:9 mode keeps its own
+			PlayerPrefs.SetInt("ScreenResIndexPlusOne" + GameData.s.settings.title, 3);
+			ExampleScene.build();
+			g.applyPlayerPreferredScreenResolutionToFullScreen();
+			Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));
+			Resolution[] modes = Screen.resolutions;
+			Screen.resolutions = new[]{ new Resolution{ width = 1280, height = 1024 } };
+			try{
+				ExampleScene.build();
+				Screen.fullScreen = false;
+				g.applyPlayerPreferredScreenResolutionToFullScreen();
+				Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));
+			}
+			finally{
+				Screen.resolutions = modes;
+			}
 		}
 
 		[Fact]
