@@ -927,6 +927,7 @@ namespace Martian{
 					informBottom("...Please Wait...", 2);
 				}
 			}
+			requestPlayUpdate.Dispose();
 			savingData = false;
 			if(savedXPCallback != null){
 				savedXPCallback();

@@ -104,8 +104,8 @@ namespace Martian
 				this.cAvgSpeedTimeSample++;
 				// Checked every 20 samples, roughly every 10 s. A new report is sent only when the
 				// top average rises past the last reported value, so one peak is reported only
-				// once.
-				if (this.cAvgSpeedTimeSample % 20 == 0 && this.topAvgSpeed > this.maxSpeed && this.reportedTopAvgSpeed < (float)this.topAvgSpeed)
+				// once. While a report or analysis is in flight the peak waits for the next check.
+				if (this.cAvgSpeedTimeSample % 20 == 0 && !this.isSendingReport && this.topAvgSpeed > this.maxSpeed && this.reportedTopAvgSpeed < (float)this.topAvgSpeed)
 				{
 					this.sendReport("Speeding");
 					this.reported = true;
@@ -175,12 +175,14 @@ namespace Martian
 				{
 					this.g.inform("** OOPS: Report Failed! **");
 				}
+				www.Dispose();
 				yield break;
 			}
 			if (type == "cheating")
 			{
 				this.g.inform("Thank You!");
 			}
+			www.Dispose();
 			yield break;
 		}
 
@@ -302,9 +304,11 @@ namespace Martian
 			if (mgExtensions.hasError(www) || !string.Equals(mgExtensions.text(www), "success"))
 			{
 				this.g.informBottom("** OOPS: Analysis Failed! **", 2f);
+				www.Dispose();
 				yield break;
 			}
 			this.g.informBottom("Analysis Logged!  Thank You!", 2f);
+			www.Dispose();
 			yield break;
 		}
 	}

@@ -93,6 +93,7 @@ namespace Martian
 			UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(GameData.s.settings.host + "/games/" + GameData.s.settings.title + "/" + GameData.s.settings.phpFolder + "/" + "reportPlayer.php", a);
 			yield return www.SendWebRequest();
 			this.isSendingReport = false;
+			www.Dispose();
 			// The Banned scene loads whatever the server replies, even when the request fails.
 			SceneManager.LoadScene("Banned");
 			yield break;

@@ -11,7 +11,7 @@ namespace UnityEngine.Networking{
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation {}
 
-	public class UnityWebRequest {
+	public class UnityWebRequest : IDisposable {
 		static HttpClient http = new HttpClient{ Timeout = TimeSpan.FromSeconds(10) };
 		string url;
 		WWWForm form;
@@ -38,5 +38,7 @@ namespace UnityEngine.Networking{
 			});
 			return op;
 		}
+		/// <summary>Nothing native to release in the stand-in.</summary>
+		public void Dispose(){}
 	}
 }
