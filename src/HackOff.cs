@@ -53,7 +53,7 @@ namespace Martian
 			{
 				// Ticks are 100 ns units, so dividing by 10000 gives milliseconds, the unit every
 				// sample interval is measured in.
-				this.timeOfLastSample = (DateTime.Now.Ticks / (long)10000);
+				this.timeOfLastSample = DateTime.Now.Ticks / 10000;
 				base.StartCoroutine(this.step());
 			}
 		}
@@ -63,9 +63,9 @@ namespace Martian
 			yield return new WaitForSeconds(0.5f);
 			for (;;)
 			{
-				long nowTotalMilliSeconds = DateTime.Now.Ticks / (long)10000;
+				long nowTotalMilliSeconds = DateTime.Now.Ticks / 10000;
 				// Elapsed time in seconds. For example, 512 ms since the last sample gives 0.512.
-				float cAvgSpeedTimeTotal = (float)Mathf.RoundToInt((float)(nowTotalMilliSeconds - this.timeOfLastSample)) * 0.001f;
+				float cAvgSpeedTimeTotal = Mathf.RoundToInt(nowTotalMilliSeconds - this.timeOfLastSample) * 0.001f;
 				Vector3 v = this.player.drivingCar.tf.position;
 				// Height is ignored so that jumps and falls do not count as distance travelled.
 				v.y = 0f;
@@ -77,17 +77,14 @@ namespace Martian
 				{
 					distTraveled = this.prevDistTraveled;
 				}
-				HackOff hackOff = this;
 				// The index cycles 1..10 and is stored one-based, so the array write subtracts 1.
 				// After slot 10 it wraps back to slot 1.
-				int sampleIndex = hackOff.cPrevAvgSpeedSamples + 1;
-				hackOff.cPrevAvgSpeedSamples = sampleIndex;
-				if (sampleIndex > 10)
+				if (++this.cPrevAvgSpeedSamples > 10)
 				{
 					this.cPrevAvgSpeedSamples = 1;
 				}
 				// One sample in units per second. For example, 60 units over 0.5 s gives 120.
-				this.prevAvgSpeedSamples[this.cPrevAvgSpeedSamples - 1] = Mathf.FloorToInt((float)distTraveled / cAvgSpeedTimeTotal);
+				this.prevAvgSpeedSamples[this.cPrevAvgSpeedSamples - 1] = Mathf.FloorToInt(distTraveled / cAvgSpeedTimeTotal);
 				this.timeOfLastSample = nowTotalMilliSeconds;
 				this.avgSpeed = 0;
 				for (int i = 0; i < 10; i++)
@@ -96,7 +93,7 @@ namespace Martian
 				}
 				// The sum is always divided by 10, even before all ten slots are filled, so early
 				// averages read low. For example, three samples of 120 give 36.
-				this.avgSpeed = Mathf.FloorToInt((float)this.avgSpeed * 0.1f);
+				this.avgSpeed = Mathf.FloorToInt(this.avgSpeed * 0.1f);
 				if (this.topAvgSpeed < this.avgSpeed)
 				{
 					this.topAvgSpeed = this.avgSpeed;
@@ -105,12 +102,12 @@ namespace Martian
 				// Checked every 20 samples, roughly every 10 s. A new report is sent only when the
 				// top average rises past the last reported value, so one peak is reported only
 				// once. While a report or analysis is in flight the peak waits for the next check.
-				if (this.cAvgSpeedTimeSample % 20 == 0 && !this.isSendingReport && this.topAvgSpeed > this.maxSpeed && this.reportedTopAvgSpeed < (float)this.topAvgSpeed)
+				if (this.cAvgSpeedTimeSample % 20 == 0 && !this.isSendingReport && this.topAvgSpeed > this.maxSpeed && this.reportedTopAvgSpeed < this.topAvgSpeed)
 				{
 					this.sendReport("Speeding");
 					this.reported = true;
 					base.GetComponent<Player>().reported = true;
-					this.reportedTopAvgSpeed = (float)this.topAvgSpeed;
+					this.reportedTopAvgSpeed = this.topAvgSpeed;
 				}
 				this.prevAvgSpeedPos = v;
 				this.prevDistTraveled = distTraveled;
@@ -135,33 +132,33 @@ namespace Martian
 
 		private IEnumerator sendingReport(string type)
 		{
-			WWWForm a = new WWWForm();
-			a.AddField("type", type);
-			string lgin = (phpLogin.loggedWithIP.Length <= 0) ? phpLogin.formLogin : phpLogin.loggedWithIP;
-			a.AddField("login", lgin);
-			a.AddField("nickname", this.g.client.nickname);
-			a.AddField("level", this.g.client.curLevel);
-			a.AddField("reportSpeed", this.player.GetComponent<HackOff>().topAvgSpeed);
-			a.AddField("reportLogin", (string)this.photonView.owner.CustomProperties["login"]);
-			a.AddField("reportLevel", this.player.curLevel);
-			a.AddField("reportXP", this.player.curXP);
-			a.AddField("game", GameData.s.settings.title);
-			a.AddField("room", PhotonNetwork.room.Name);
-			a.AddField("reportUpgrades", (string)this.photonView.owner.CustomProperties["upgrades"]);
-			a.AddField("reportNickname", this.player.nickname);
+			WWWForm form = new WWWForm();
+			form.AddField("type", type);
+			string login = (phpLogin.loggedWithIP.Length <= 0) ? phpLogin.formLogin : phpLogin.loggedWithIP;
+			form.AddField("login", login);
+			form.AddField("nickname", this.g.client.nickname);
+			form.AddField("level", this.g.client.curLevel);
+			form.AddField("reportSpeed", this.player.GetComponent<HackOff>().topAvgSpeed);
+			form.AddField("reportLogin", (string)this.photonView.owner.CustomProperties["login"]);
+			form.AddField("reportLevel", this.player.curLevel);
+			form.AddField("reportXP", this.player.curXP);
+			form.AddField("game", GameData.s.settings.title);
+			form.AddField("room", PhotonNetwork.room.Name);
+			form.AddField("reportUpgrades", (string)this.photonView.owner.CustomProperties["upgrades"]);
+			form.AddField("reportNickname", this.player.nickname);
 			// Only player-initiated "cheating" reports attach chat and show a result message.
 			// Automatic "Speeding" reports stay silent.
 			if (type == "cheating")
 			{
-				string s = string.Empty;
+				string chat = string.Empty;
 				// Chat is joined newest first with no separator between messages.
 				for (int i = mgChat.s.messages.Count - 1; i >= 0; i--)
 				{
-					s += mgChat.s.messages[i];
+					chat += mgChat.s.messages[i];
 				}
-				a.AddField("chat", s);
+				form.AddField("chat", chat);
 			}
-			UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(phpLogin.URL_reportPlayer, a);
+			UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(phpLogin.URL_reportPlayer, form);
 			yield return www.SendWebRequest();
 			// The flag is reset before the result is checked, so a failed post can be retried.
 			this.isSendingReport = false;
@@ -183,7 +180,6 @@ namespace Martian
 				this.g.inform("Thank You!");
 			}
 			www.Dispose();
-			yield break;
 		}
 
 		/// <summary>
@@ -208,9 +204,8 @@ namespace Martian
 		[PunRPC]
 		private void RPCanalyzePlayer(PhotonPlayer analyzer)
 		{
-			RTCTankController rtctankController = null;
 			mgCar car = this.g.client.curEntity as mgCar;
-			rtctankController = car.GetComponent<RTCTankController>();
+			RTCTankController rtctankController = car.GetComponent<RTCTankController>();
 			mgProjectile projectile = car.gun.weaponLauncher.projectilePrefab.GetComponent<mgProjectile>();
 			string login = (phpLogin.loggedWithIP.Length <= 0) ? phpLogin.formLogin : phpLogin.loggedWithIP;
 			string analysis = "============ " + this.g.client.nickname;
@@ -286,14 +281,14 @@ namespace Martian
 
 		private IEnumerator doLogAnalysisToServer(string analysisTxt, string reportLogin)
 		{
-			WWWForm a = new WWWForm();
-			string lgin = (phpLogin.loggedWithIP.Length <= 0) ? phpLogin.formLogin : phpLogin.loggedWithIP;
-			a.AddField("game", GameData.s.settings.title);
-			a.AddField("login", lgin);
-			a.AddField("nickname", this.g.client.nickname);
-			a.AddField("analyzeLogin", (string)this.photonView.owner.CustomProperties["login"]);
-			a.AddField("analysis", analysisTxt);
-			UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(phpLogin.URL_analyzePlayer, a);
+			WWWForm form = new WWWForm();
+			string login = (phpLogin.loggedWithIP.Length <= 0) ? phpLogin.formLogin : phpLogin.loggedWithIP;
+			form.AddField("game", GameData.s.settings.title);
+			form.AddField("login", login);
+			form.AddField("nickname", this.g.client.nickname);
+			form.AddField("analyzeLogin", (string)this.photonView.owner.CustomProperties["login"]);
+			form.AddField("analysis", analysisTxt);
+			UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(phpLogin.URL_analyzePlayer, form);
 			yield return www.SendWebRequest();
 			// This clears the flag that analyze() set on this requester.
 			this.isSendingReport = false;
@@ -309,7 +304,6 @@ namespace Martian
 			}
 			this.g.informBottom("Analysis Logged!  Thank You!", 2f);
 			www.Dispose();
-			yield break;
 		}
 	}
 }
