@@ -57,46 +57,45 @@ namespace Martian
 			{
 				yield return new WaitForSeconds(0.5f);
 			}
-			WWWForm a = new WWWForm();
+			WWWForm form = new WWWForm();
 			// Here the reporter and the reported player are the same login, so this is a
 			// self-report.
-			a.AddField("login", phpLogin.formLogin);
-			a.AddField("reportLogin", phpLogin.formLogin);
-			a.AddField("type", type);
-			a.AddField("nickname", this.g.client.nickname);
-			a.AddField("level", this.g.client.curLevel);
-			a.AddField("reportSpeed", (!Game.isMultiplayer) ? "N/A" : this.g.client.GetComponent<HackOff>().topAvgSpeed.ToString());
-			a.AddField("reportLevel", this.g.client.curLevel);
-			a.AddField("reportXP", this.g.client.curXP);
-			a.AddField("game", GameData.s.settings.title);
+			form.AddField("login", phpLogin.formLogin);
+			form.AddField("reportLogin", phpLogin.formLogin);
+			form.AddField("type", type);
+			form.AddField("nickname", this.g.client.nickname);
+			form.AddField("level", this.g.client.curLevel);
+			form.AddField("reportSpeed", (!Game.isMultiplayer) ? "N/A" : this.g.client.GetComponent<HackOff>().topAvgSpeed.ToString());
+			form.AddField("reportLevel", this.g.client.curLevel);
+			form.AddField("reportXP", this.g.client.curXP);
+			form.AddField("game", GameData.s.settings.title);
 			if (PhotonNetwork.room != null)
 			{
-				a.AddField("room", PhotonNetwork.room.name);
+				form.AddField("room", PhotonNetwork.room.name);
 			}
-			string v = "N/A";
+			string upgrades = "N/A";
 			if (Game.isMultiplayer)
 			{
-				v = (string)this.g.client.netPlayer.photonView.owner.customProperties["upgrades"];
+				upgrades = (string)this.g.client.netPlayer.photonView.owner.customProperties["upgrades"];
 			}
-			a.AddField("reportUpgrades", v);
-			a.AddField("reportNickname", this.g.client.nickname);
+			form.AddField("reportUpgrades", upgrades);
+			form.AddField("reportNickname", this.g.client.nickname);
 			// Sends the login stored under "PL" from an earlier session, then overwrites it with
 			// the current login.
-			a.AddField("previousLogin", PlayerPrefs.GetString("PL"));
+			form.AddField("previousLogin", PlayerPrefs.GetString("PL"));
 			PlayerPrefs.SetString("PL", phpLogin.formLogin);
-			string s = string.Empty;
+			string chat = string.Empty;
 			for (int i = mgChat.s.messages.Count - 1; i >= 0; i--)
 			{
-				s += mgChat.s.messages[i];
+				chat += mgChat.s.messages[i];
 			}
-			a.AddField("chat", s);
-			UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(GameData.s.settings.host + "/games/" + GameData.s.settings.title + "/" + GameData.s.settings.phpFolder + "/" + "reportPlayer.php", a);
+			form.AddField("chat", chat);
+			UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(GameData.s.settings.host + "/games/" + GameData.s.settings.title + "/" + GameData.s.settings.phpFolder + "/reportPlayer.php", form);
 			yield return www.SendWebRequest();
 			this.isSendingReport = false;
 			www.Dispose();
 			// The Banned scene loads whatever the server replies, even when the request fails.
 			SceneManager.LoadScene("Banned");
-			yield break;
 		}
 	}
 }
