@@ -69,7 +69,6 @@ namespace Martian
 			if (!this.isEnabled)
 			{
 				base.enabled = false;
-				return;
 			}
 		}
 
@@ -89,12 +88,7 @@ namespace Martian
 			{
 				// Matching uses the "[nick]" prefix that SendChat builds. A nickname that appears
 				// in brackets inside another player's message text also matches.
-				if (this.messages[i].Contains(string.Concat(new string[]
-				{
-					"[",
-					nick,
-					"]"
-				})))
+				if (this.messages[i].Contains("[" + nick + "]"))
 				{
 					this.messages[i] = "[REMOVED]";
 				}
