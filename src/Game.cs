@@ -233,7 +233,7 @@ namespace Martian{
 					else{
 						Cursor.lockState = CursorLockMode.None;
 						Texture2D cursorTexture = GameData.s.preferredReticle.texture;
-						Cursor.SetCursor(cursorTexture , Vector2.one*((float)cursorTexture.width/2f), CursorMode.Auto);
+						Cursor.SetCursor(cursorTexture , Vector2.one*(cursorTexture.width/2f), CursorMode.Auto);
 					}     
 				}
 			}
@@ -423,10 +423,10 @@ namespace Martian{
 			}
 			TextMesh informTxt;
 			if(informBottom){
-				informTxt = (TextMesh)Instantiate(infoTxtBottom, infoTxtBottom.transform.position, infoTxtBottom.transform.rotation);
+				informTxt = Instantiate(infoTxtBottom, infoTxtBottom.transform.position, infoTxtBottom.transform.rotation);
 			}
 			else{
-				informTxt = (TextMesh)Instantiate(infoTxt, infoTxt.transform.position, infoTxt.transform.rotation);
+				informTxt = Instantiate(infoTxt, infoTxt.transform.position, infoTxt.transform.rotation);
 			}
 			informTxt.gameObject.layer = LayerMask.NameToLayer("UI");
 			Vector3 pos = informTxt.transform.localPosition;
@@ -485,7 +485,7 @@ namespace Martian{
 				yield break;
 			}
 			string dmgStr = Mathf.Abs(Mathf.RoundToInt(dmg*GameData.s.settings.dmgDisplayCoef)).ToString();
-			TextMesh informTxt = ((GameObject)Instantiate(GameData.s.settings.dmgTxtPrefab)).GetComponent<TextMesh>();
+			TextMesh informTxt = Instantiate(GameData.s.settings.dmgTxtPrefab).GetComponent<TextMesh>();
 			informTxt.gameObject.layer = LayerMask.NameToLayer("UI");
 			if(vel != Vector3.zero){
 				informTxt.gameObject.AddComponent<InheritVelocity>().init(vel, .98f);
